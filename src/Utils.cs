@@ -27,17 +27,17 @@ namespace Common
 
         public static bool IsNumeric(string value)
         {
-            return Regex.IsMatch(value, @"^[+-]?\d*[.]?\d*$");
+            return Regex.IsMatch(value, @"^[+-]?(?=[.]?\d)\d*[.]?\d*$");
         }
 
         public static bool IsInt(string value)
         {
-            return Regex.IsMatch(value, @"^[+-]?\d*$");
+            return Regex.IsMatch(value, @"^[+-]?\d+$");
         }
 
         public static bool IsUnsign(string value)
         {
-            return Regex.IsMatch(value, @"^\d*[.]?\d*$");
+            return Regex.IsMatch(value, @"^(?=[.]?\d)\d*[.]?\d*$");
         }
 
         public static bool isTel(string strInput)
@@ -383,11 +383,11 @@ namespace Common
             if (IsRemoveQuote)
             {
                 temp2 = temp.Trim();
-                if (temp2.Length > 2 && "\"".Equals(temp2.Substring(0, 1)) && "\"".Equals(temp2.Substring(temp2.Length - 1, 1)))
+                if (temp2.Length >= 2 && "\"".Equals(temp2.Substring(0, 1)) && "\"".Equals(temp2.Substring(temp2.Length - 1, 1)))
                 {
                     temp2 = temp2.Substring(1, temp2.Length - 2).Trim();
                 }
-                if (temp2.Length > 2 && "'".Equals(temp2.Substring(0, 1)) && "'".Equals(temp2.Substring(temp2.Length - 1, 1)))
+                if (temp2.Length >= 2 && "'".Equals(temp2.Substring(0, 1)) && "'".Equals(temp2.Substring(temp2.Length - 1, 1)))
                 {
                     return temp2.Substring(1, temp2.Length - 2).Trim();
                 }
