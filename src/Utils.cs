@@ -102,7 +102,7 @@ namespace Common
             StringBuilder sb = new StringBuilder();
             foreach (byte b in hs)
             {
-                sb.Append(b.ToString("x2").ToLower());
+                sb.Append(b.ToString("x2"));
             }
             return sb.ToString();
         }
@@ -225,9 +225,9 @@ namespace Common
             List<string> list = new List<string>();
             while ((data = sr.ReadLine()) != null)
             {
-                if (!"".Equals(data.ToString()))
+                if (!"".Equals(data))
                 {
-                    list.Add(DesDecrypt(data.ToString(), DataBase.Key));
+                    list.Add(DesDecrypt(data, DataBase.Key));
                 }
             }
             sr.Close();
@@ -276,11 +276,11 @@ namespace Common
                 StreamReader streamReader = new StreamReader(fileStream);
                 while ((data1 = streamReader.ReadLine()) != null)
                 {
-                    if (data1.ToString().Contains("Validating portal"))
+                    if (data1.Contains("Validating portal"))
                     {
                         status = "success";
                     }
-                    if (data1.ToString().Contains("Account Failed"))
+                    if (data1.Contains("Account Failed"))
                     {
                         status = "fail";
                     }
@@ -298,11 +298,11 @@ namespace Common
                 StreamReader streamReader1 = new StreamReader(fileStream1);
                 while ((data1 = streamReader1.ReadLine()) != null)
                 {
-                    if (data1.ToString().Contains("is now connected"))
+                    if (data1.Contains("is now connected"))
                     {
                         steps1 = "success";
                     }
-                    if (data1.ToString().Contains("Account Failed") || data1.ToString().Contains("Server failed to start") || data1.ToString().Contains("Shutting down"))
+                    if (data1.Contains("Account Failed") || data1.Contains("Server failed to start") || data1.Contains("Shutting down"))
                     {
                         steps1 = "fail";
                     }
@@ -313,11 +313,11 @@ namespace Common
                 StreamReader streamReader2 = new StreamReader(fileStream2);
                 while ((data1 = streamReader2.ReadLine()) != null)
                 {
-                    if (data1.ToString().Contains("is now connected"))
+                    if (data1.Contains("is now connected"))
                     {
                         steps2 = "success";
                     }
-                    if (data1.ToString().Contains("Account Failed") || data1.ToString().Contains("Server failed to start") || data1.ToString().Contains("Shutting down"))
+                    if (data1.Contains("Account Failed") || data1.Contains("Server failed to start") || data1.Contains("Shutting down"))
                     {
                         steps2 = "fail";
                     }
@@ -350,7 +350,7 @@ namespace Common
             {
                 if (c >= startLine)
                 {
-                    list.Add(data1.ToString());
+                    list.Add(data1);
                 }
                 c++;
             }
@@ -370,7 +370,7 @@ namespace Common
             {
                 if (c > 0)
                 {
-                    temp += content[i].ToString();
+                    temp += content[i];
                 }
                 if (content[i] == '=')
                 {
