@@ -238,8 +238,7 @@ namespace Common
         {
             UTF8Encoding utf8 = new UTF8Encoding();
             Byte[] encodedBytes = utf8.GetBytes(unicodeString);
-            String decodedString = utf8.GetString(encodedBytes);
-            return decodedString;
+            return utf8.GetString(encodedBytes);
         }
 
         private static readonly Random random = new Random();
