@@ -97,10 +97,10 @@ namespace Common
         public static string GetMD5(string _string)
         {
             var md5 = System.Security.Cryptography.MD5.Create();
-            byte[] bs = Encoding.UTF8.GetBytes(_string);
-            byte[] hs = md5.ComputeHash(bs);
+            byte[] inputBytes = Encoding.UTF8.GetBytes(_string);
+            byte[] hashBytes = md5.ComputeHash(inputBytes);
             StringBuilder sb = new StringBuilder();
-            foreach (byte b in hs)
+            foreach (byte b in hashBytes)
             {
                 sb.Append(b.ToString("x2"));
             }
@@ -109,16 +109,16 @@ namespace Common
 
         public static DateTime UnixTimestampToDateTime(string timeStamp)
         {
-            DateTime dt = TimeZone.CurrentTimeZone.ToLocalTime(new DateTime(1970, 1, 1));
-            long lTime = long.Parse(timeStamp + "0000000");
-            TimeSpan toNow = new TimeSpan(lTime);
-            return dt.Add(toNow);
+            DateTime epoch = TimeZone.CurrentTimeZone.ToLocalTime(new DateTime(1970, 1, 1));
+            long ticks = long.Parse(timeStamp + "0000000");
+            TimeSpan sinceEpoch = new TimeSpan(ticks);
+            return epoch.Add(sinceEpoch);
         }
 
         public static int DateTimeToUnixTimestamp(DateTime time)
         {
-            DateTime dt = TimeZone.CurrentTimeZone.ToLocalTime(new DateTime(1970, 1, 1));
-            return (int)(time - dt).TotalSeconds;
+            DateTime epoch = TimeZone.CurrentTimeZone.ToLocalTime(new DateTime(1970, 1, 1));
+            return (int)(time - epoch).TotalSeconds;
         }
 
         public static string DesEncrypt(string inputString, string encryptKey)
@@ -221,13 +221,13 @@ namespace Common
         public static List<string> ReadConfigFile(string path)
         {
             StreamReader sr = new StreamReader(path, false);
-            string data;
+            string line;
             List<string> list = new List<string>();
-            while ((data = sr.ReadLine()) != null)
+            while ((line = sr.ReadLine()) != null)
             {
-                if (!"".Equals(data))
+                if (!"".Equals(line))
                 {
-                    list.Add(DesDecrypt(data, DataBase.Key));
+                    list.Add(DesDecrypt(line, DataBase.Key));
                 }
             }
             sr.Close();
@@ -266,20 +266,20 @@ namespace Common
         /// </summary>
         public static string IsStartSuccess(string clusterPath, bool IsUsedCaves)
         {
-            string data1;
+            string line;
             string status = "loading";
             if (!IsUsedCaves)
             {
                 string masterPath = clusterPath + "\\Master\\server_log.txt";
                 FileStream fileStream = new FileStream(masterPath, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.ReadWrite);
                 StreamReader streamReader = new StreamReader(fileStream);
-                while ((data1 = streamReader.ReadLine()) != null)
+                while ((line = streamReader.ReadLine()) != null)
                 {
-                    if (data1.Contains("Validating portal"))
+                    if (line.Contains("Validating portal"))
                     {
                         status = "success";
                     }
-                    if (data1.Contains("Account Failed"))
+                    if (line.Contains("Account Failed"))
                     {
                         status = "fail";
                     }
@@ -291,42 +291,42 @@ namespace Common
                 string masterPath = clusterPath + "\\Master\\server_log.txt";
                 string cavesPath = clusterPath + "\\Caves\\server_log.txt";
 
-                string steps1 = "loading";
-                string steps2 = "loading";
+                string masterStatus = "loading";
+                string cavesStatus = "loading";
                 FileStream fileStream1 = new FileStream(masterPath, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.ReadWrite);
                 StreamReader streamReader1 = new StreamReader(fileStream1);
-                while ((data1 = streamReader1.ReadLine()) != null)
+                while ((line = streamReader1.ReadLine()) != null)
                 {
-                    if (data1.Contains("is now connected"))
+                    if (line.Contains("is now connected"))
                     {
-                        steps1 = "success";
+                        masterStatus = "success";
                     }
-                    if (data1.Contains("Account Failed") || data1.Contains("Server failed to start") || data1.Contains("Shutting down"))
+                    if (line.Contains("Account Failed") || line.Contains("Server failed to start") || line.Contains("Shutting down"))
                     {
-                        steps1 = "fail";
+                        masterStatus = "fail";
                     }
                 }
                 streamReader1.Close();
 
                 FileStream fileStream2 = new FileStream(cavesPath, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.ReadWrite);
                 StreamReader streamReader2 = new StreamReader(fileStream2);
-                while ((data1 = streamReader2.ReadLine()) != null)
+                while ((line = streamReader2.ReadLine()) != null)
                 {
-                    if (data1.Contains("is now connected"))
+                    if (line.Contains("is now connected"))
                     {
-                        steps2 = "success";
+                        cavesStatus = "success";
                     }
-                    if (data1.Contains("Account Failed") || data1.Contains("Server failed to start") || data1.Contains("Shutting down"))
+                    if (line.Contains("Account Failed") || line.Contains("Server failed to start") || line.Contains("Shutting down"))
                     {
-                        steps2 = "fail";
+                        cavesStatus = "fail";
                     }
                 }
                 streamReader2.Close();
-                if (steps1.Equals("success") && steps2.Equals("success"))
+                if (masterStatus.Equals("success") && cavesStatus.Equals("success"))
                 {
                     status = "success";
                 }
-                if (steps1.Equals("fail") || steps2.Equals("fail"))
+                if (masterStatus.Equals("fail") || cavesStatus.Equals("fail"))
                 {
                     status = "fail";
                 }
@@ -341,17 +341,17 @@ namespace Common
         {
             string filePath = clusterPath + "\\" + worldName + "\\server_log.txt";
             List<string> list = new List<string>();
-            string data1;
-            int c = 0;
+            string line;
+            int lineIndex = 0;
             FileStream fileStream = new FileStream(filePath, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.ReadWrite);
             StreamReader streamReader = new StreamReader(fileStream);
-            while ((data1 = streamReader.ReadLine()) != null)
+            while ((line = streamReader.ReadLine()) != null)
             {
-                if (c >= startLine)
+                if (lineIndex >= startLine)
                 {
-                    list.Add(data1);
+                    list.Add(line);
                 }
-                c++;
+                lineIndex++;
             }
             streamReader.Close();
             return list;
@@ -362,18 +362,18 @@ namespace Common
         /// </summary>
         public static string GetStringValue(string content, bool IsRemoveQuote)
         {
-            int c = 0;
-            string temp = "";
-            string temp2 = "";
+            int equalsCount = 0;
+            string value = "";
+            string unquoted = "";
             for (int i = 0; i < content.Length; i++)
             {
-                if (c > 0)
+                if (equalsCount > 0)
                 {
-                    temp += content[i];
+                    value += content[i];
                 }
                 if (content[i] == '=')
                 {
-                    c++;
+                    equalsCount++;
                 }
             }
             /**
@@ -381,18 +381,18 @@ namespace Common
              */
             if (IsRemoveQuote)
             {
-                temp2 = temp.Trim();
-                if (temp2.Length >= 2 && "\"".Equals(temp2.Substring(0, 1)) && "\"".Equals(temp2.Substring(temp2.Length - 1, 1)))
+                unquoted = value.Trim();
+                if (unquoted.Length >= 2 && "\"".Equals(unquoted.Substring(0, 1)) && "\"".Equals(unquoted.Substring(unquoted.Length - 1, 1)))
                 {
-                    temp2 = temp2.Substring(1, temp2.Length - 2).Trim();
+                    unquoted = unquoted.Substring(1, unquoted.Length - 2).Trim();
                 }
-                if (temp2.Length >= 2 && "'".Equals(temp2.Substring(0, 1)) && "'".Equals(temp2.Substring(temp2.Length - 1, 1)))
+                if (unquoted.Length >= 2 && "'".Equals(unquoted.Substring(0, 1)) && "'".Equals(unquoted.Substring(unquoted.Length - 1, 1)))
                 {
-                    return temp2.Substring(1, temp2.Length - 2).Trim();
+                    return unquoted.Substring(1, unquoted.Length - 2).Trim();
                 }
-                return temp2;
+                return unquoted;
             }
-            return temp.Trim();
+            return value.Trim();
         }
 
         /// <summary>
